@@ -69,7 +69,7 @@ namespace BattlefieldWeaponSpawner {
 
             ItemObject item = MBObjectManager.Instance.GetObject<ItemObject>(weaponID);
 
-            if (item != null) {
+            if (item != null && item.PrimaryWeapon != null) {
                 InformationManager.ClearAllMessages();
                 MissionWeapon weapon = new MissionWeapon(item.PrimaryWeapon.Item, Banner.CreateRandomBanner(-1));
 
