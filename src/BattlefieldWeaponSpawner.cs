@@ -22,7 +22,7 @@ namespace BattlefieldWeaponSpawner {
         protected override void OnSubModuleLoad() {
             weaponSpawned = false;
             inputKey = InputKey.Slash;
-            weaponID = LoadWeaponPrefabName();
+            weaponID = LoadWeaponID();
 
             // The config is read only once, at load, so edits take effect after a restart.
             if (weaponID != null) {
@@ -88,8 +88,8 @@ namespace BattlefieldWeaponSpawner {
             }
         }
 
-        private string LoadWeaponPrefabName () {
-            string weaponPrefab = null;
+        private string LoadWeaponID () {
+            string loadedWeaponID = null;
             string customMessage = null;
 
             try {
@@ -103,7 +103,7 @@ namespace BattlefieldWeaponSpawner {
                             if (weaponIDAttribute != null) {
                                 // An empty value attribute still passes the null check, so startup
                                 // succeeds and the lookup fails in battle.
-                                weaponPrefab = weaponIDAttribute.Value;
+                                loadedWeaponID = weaponIDAttribute.Value;
                             }
                             else {
                                 customMessage = "BattlefieldWeaponSpawner error: no weapon_id value found, make sure you give the XML element a value";
@@ -122,7 +122,7 @@ namespace BattlefieldWeaponSpawner {
                 }
             }
             catch (Exception e) {
-                // A missing or malformed file throws here, leaving weaponPrefab null, so the
+                // A missing or malformed file throws here, leaving loadedWeaponID null, so the
                 // module stays disabled.
                 DumpLog(e.Message);
             }
@@ -131,7 +131,7 @@ namespace BattlefieldWeaponSpawner {
                 DumpLog(customMessage);
             }
 
-            return weaponPrefab;
+            return loadedWeaponID;
         }
 
         static void DumpLog (string message) {
