@@ -135,13 +135,11 @@ namespace BattlefieldWeaponSpawner {
         }
 
         static void DumpLog (string message) {
-            string currLog = Log(message);
-            File.AppendAllText(LogFile, currLog);
+            File.AppendAllText(LogFile, FormatLogEntry(message));
         }
 
-        static string Log (string logMessage) {
-            string entry = "";
-            entry = entry + "\r" + DateTime.Now.ToLongTimeString() + " " + DateTime.Now.ToLongDateString() + "\n";
+        static string FormatLogEntry (string logMessage) {
+            string entry = "\r" + DateTime.Now.ToLongTimeString() + " " + DateTime.Now.ToLongDateString() + "\n";
             entry = entry + "\t" + logMessage + "\n";
             entry += "-------------------------------\n";
             return entry;
